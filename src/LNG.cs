@@ -35,6 +35,9 @@ public class LNG : MonoBehaviour {
 		return helpFileName;
 	}
 
+	// Without a default the key itself is starred, as in "***MNU_X***".
+	public static string Get(string sKey) { return Get(sKey, sKey); }
+
 	/// <summary>
 	/// Looks up a text by key. A missing key returns the default wrapped in asterisks, so "Local"
 	/// comes back as "***Local***" and untranslated labels stand out on screen.

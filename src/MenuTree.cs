@@ -2,6 +2,15 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
+/// A node is a folder (structure) or a model (data).
+/// </summary>
+public enum MenuNodeType
+{
+	data,
+	structure
+}
+
+/// <summary>
 /// Node of the browsing tree; items holds the children in insertion order, and parent/parentId
 /// point back up.
 /// </summary>
