@@ -52,8 +52,18 @@ public static class GLB
 		return (GetLoginServer() != BASE_SERVER);
 	}
 
+	// -toolkit: started by the toolkit (allows Upload); -filter NAME: lists only that project's
+	// local models.
 	public static void CheckCmdLine()
 	{
+        string[] args = Environment.GetCommandLineArgs();
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "-toolkit")
+                calledFromToolkit = true;
+            else if (args[i] == "-filter" && i + 1 < args.Length)
+                filter = args[i + 1];
+        }
     }
 
     public static BELVAVAN_RenderMode renderMode = BELVAVAN_RenderMode.PBR;

@@ -92,6 +92,9 @@ public class MenuUI : MonoBehaviour
     {
         res = Screen.currentResolution;
         
+        GLB.CheckCmdLine();
+        InitButtons();
+
         AllowInput(false);
 
         CalculateLayout();

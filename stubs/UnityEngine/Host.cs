@@ -148,6 +148,19 @@ namespace UnityEngine
             }
         }
 
+        private static readonly Dictionary<string, KeyCode> keyNames = new Dictionary<string, KeyCode>
+        {
+            ["tab"] = KeyCode.Tab, ["return"] = KeyCode.Return, ["enter"] = KeyCode.KeypadEnter,
+            ["escape"] = KeyCode.Escape, ["space"] = KeyCode.Space, ["w"] = KeyCode.W,
+            ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow, ["home"] = KeyCode.Home, ["end"] = KeyCode.End,
+            ["page up"] = KeyCode.PageUp, ["page down"] = KeyCode.PageDown,
+            ["right shift"] = KeyCode.RightShift, ["left shift"] = KeyCode.LeftShift, ["left alt"] = KeyCode.LeftAlt,
+        };
+
+        // Unity's key names, as Input.GetKey("left shift") takes them.
+        public static KeyCode Key(string name) =>
+            keyNames.TryGetValue(name, out KeyCode key) ? key : throw new ArgumentException("Input Key named: " + name + " is unknown");
+
         public static void PressKeys(params KeyCode[] pressed)
         {
             keys.UnionWith(pressed);

@@ -26,25 +26,12 @@ namespace UnityEngine
 
     public static class Input
     {
-        private static readonly Dictionary<string, KeyCode> names = new Dictionary<string, KeyCode>
-        {
-            ["tab"] = KeyCode.Tab, ["return"] = KeyCode.Return, ["enter"] = KeyCode.KeypadEnter,
-            ["escape"] = KeyCode.Escape, ["space"] = KeyCode.Space, ["w"] = KeyCode.W,
-            ["up"] = KeyCode.UpArrow, ["down"] = KeyCode.DownArrow, ["home"] = KeyCode.Home, ["end"] = KeyCode.End,
-            ["page up"] = KeyCode.PageUp, ["page down"] = KeyCode.PageDown,
-            ["right shift"] = KeyCode.RightShift, ["left shift"] = KeyCode.LeftShift, ["left alt"] = KeyCode.LeftAlt,
-        };
-
-        // Unity's key names, as GetKey("left shift") takes them.
-        public static KeyCode KeyFromName(string name) =>
-            names.TryGetValue(name, out KeyCode key) ? key : throw new ArgumentException("Input Key named: " + name + " is unknown");
-
         public static bool GetKey(KeyCode key) => !Host.inputReset && Host.keys.Contains(key);
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
+        public static bool GetKey(string name) => GetKey(Host.Key(name));
         public static bool GetKeyDown(KeyCode key) => GetKey(key) && !Host.lastKeys.Contains(key);
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
+        public static bool GetKeyDown(string name) => GetKeyDown(Host.Key(name));
         public static bool GetKeyUp(KeyCode key) => !Host.inputReset && !Host.keys.Contains(key) && Host.lastKeys.Contains(key);
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
+        public static bool GetKeyUp(string name) => GetKeyUp(Host.Key(name));
 
         public static bool anyKey => !Host.inputReset && (Host.keys.Count > 0 || Host.mouseButtons.Any(b => b));
 
