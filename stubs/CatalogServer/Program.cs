@@ -71,7 +71,7 @@ app.MapGet("/Unity/publish_model.php", (string? companyName, string? modelFolder
         var path = "company/" + c.Name.ToLowerInvariant() + "/" + modelFolder;
         var entry = new Dictionary<string, string>
         {
-            ["description"] = modelName, ["image"] = imageName ?? "", ["path"] = path,
+            ["description"] = modelName ?? "", ["image"] = imageName ?? "", ["path"] = path,
             ["order_script"] = "", ["order_mail"] = "", ["canPurchase"] = "0", ["requiresMailAddresses"] = "1",
             ["server"] = "", ["company"] = c.Name, ["toolkit"] = "0", ["projectName"] = "", ["category"] = "",
             ["company_id"] = c.Id, ["node_id"] = "-1", ["parent_id"] = "-1", ["node_type"] = "flat",
