@@ -117,16 +117,28 @@ namespace UnityEngine
         public static void Quit() => Host.quit = true;
     }
 
-    // Kept as key=value lines in prefs.txt under persistentDataPath.
+    // Kept as key=value lines in prefs.txt under persistentDataPath; of two lines with one key, the
+    // last counts.
     public static class PlayerPrefs
     {
         private static Dictionary<string, string> values;
 
         private static string FileName => Path.Combine(Application.persistentDataPath, "prefs.txt");
 
-        private static Dictionary<string, string> Values => values ??= File.Exists(FileName)
-            ? File.ReadAllLines(FileName).Where(l => l.Contains('=')).ToDictionary(l => l.Substring(0, l.IndexOf('=')), l => l.Substring(l.IndexOf('=') + 1))
-            : new Dictionary<string, string>();
+        private static Dictionary<string, string> Values
+        {
+            get
+            {
+                if (values == null)
+                {
+                    values = new Dictionary<string, string>();
+                    if (File.Exists(FileName))
+                        foreach (string line in File.ReadAllLines(FileName).Where(l => l.Contains('=')))
+                            values[line.Substring(0, line.IndexOf('='))] = line.Substring(line.IndexOf('=') + 1);
+                }
+                return values;
+            }
+        }
 
         internal static void Reload() => values = null;
 
