@@ -212,12 +212,12 @@ public class Attachments : MonoBehaviour {
 
 		// The content size is recalculated in OnGUI because it depends on the new item count.
 		recalcLayout = true;
-
+		enabled = true;
 	}
 	
 
 	public void Hide () {
-
+		enabled = false;
 	}
 
   IEnumerator CloseDelayed() {

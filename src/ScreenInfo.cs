@@ -119,10 +119,14 @@ public static class ScreenInfo
 
 	public static void SetMaximumResolution()
 	{
+		Screen.SetResolution(maxWidth, maxHeight, true);
+		isMaximized = true;
 	}
 
 	public static void SetHalfResolution()
 	{
+		Screen.SetResolution(minWidth, minHeight, false);
+		isMaximized = false;
 	}
 
 	public static bool IsMaximized()

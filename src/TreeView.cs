@@ -55,7 +55,7 @@ public class TreeView : MonoBehaviour
     {
         float y = 0;
         renderNodes.Clear();
-        m_rootItem.BuildTree(ref y);
+        rootItem.BuildTree(ref y);
 
         // The content height is one row per visible node. The view is the camera rect minus one
         // ctlHeight at the top and bottom. For example, 768 tall with ctlHeight 32 gives y 32 and
@@ -149,6 +149,7 @@ public class TreeView : MonoBehaviour
     
     void Update()
     {
+        UpdateGUI();
         if (Input.GetMouseButtonUp(0))
         {
             if (selectedItem == lastNode)
