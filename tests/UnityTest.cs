@@ -4,7 +4,8 @@ using UnityEngine;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts with an empty scene and a home folder of its own, with a Documents folder.
+/// Each test starts with an empty scene in English and a home folder of its own, with a Documents
+/// folder.
 /// </summary>
 public abstract class UnityTest : IDisposable
 {
@@ -16,6 +17,7 @@ public abstract class UnityTest : IDisposable
         Environment.SetEnvironmentVariable("HOME", home);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
         Host.Reset();
+        Host.language = SystemLanguage.English;
     }
 
     public virtual void Dispose()
