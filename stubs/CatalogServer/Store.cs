@@ -1,3 +1,4 @@
+// Part of the model server's replacement: the users and catalogue of its data folder.
 using System.Text.Json;
 
 namespace CatalogServer;

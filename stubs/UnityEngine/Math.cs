@@ -119,7 +119,6 @@ namespace UnityEngine
     {
         public Transform transform;
         public Vector3 point;
-        public float distance;
     }
 
     public struct Resolution

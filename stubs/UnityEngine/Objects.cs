@@ -175,8 +175,6 @@ namespace UnityEngine
         }
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent)
         {
@@ -274,7 +272,7 @@ namespace UnityEngine
                     {
                         best = t;
                         found = true;
-                        hit = new RaycastHit { transform = box.transform, point = ray.GetPoint(t), distance = t };
+                        hit = new RaycastHit { transform = box.transform, point = ray.GetPoint(t) };
                     }
                 }
             }
