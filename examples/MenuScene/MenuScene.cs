@@ -134,7 +134,7 @@ namespace Examples
                 .Select(b => b.name + " \"" + b.GetComponentsInChildren<Text>()[0].text + "\"" + (b.interactable ? "" : " (off)"))));
             if (DataModule.menuTree != null && menu.canvasGroups[0].alpha > 0)
                 lines.Add("grid of " + DataModule.menuTree.selected.caption + ": " + string.Join("  ", menu.rtScrollContentPanel
-                    .GetComponentsInChildren<Button>().Where(b => b).Select(b => b.name + " \"" + b.GetComponentsInChildren<Text>()[0].text + "\"")));
+                    .GetComponentsInChildren<Button>().Select(b => b.name + " \"" + b.GetComponentsInChildren<Text>()[0].text + "\"")));
             if (menu.canvasGroups[1].alpha > 0)
                 lines.Add("selected: " + menu.selectedText.text);
             if (menu.canvasGroups[2].alpha > 0)

@@ -187,8 +187,6 @@ namespace UnityEngine
             return through;
         }
 
-        internal static T[] GetComponents<T>(this GameObject go) => go.components.Where(c => !c.destroyed).OfType<T>().ToArray();
-
         internal static void AddPending(Component c) => toAwake.Add(c);
 
         internal static void Destroy(Object obj) => toDestroy.Add(obj);
@@ -294,7 +292,7 @@ namespace UnityEngine
         private static void CallAll(string method)
         {
             foreach (Component c in Scripts().ToArray())
-                if (Enabled(c) && !c.destroyed)
+                if (Enabled(c))
                     Call(c, method);
         }
 
@@ -302,7 +300,7 @@ namespace UnityEngine
         {
             Event.current = new Event { type = type, button = button, mousePosition = new Vector2(mousePosition.x, height - mousePosition.y) };
             foreach (Component c in Scripts().ToArray())
-                if (Enabled(c) && !c.destroyed && FindMethod(c.GetType(), "OnGUI") != null)
+                if (Enabled(c) && FindMethod(c.GetType(), "OnGUI") != null)
                 {
                     GUI.BeginPass();
                     Call(c, "OnGUI");

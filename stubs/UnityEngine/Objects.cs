@@ -83,7 +83,9 @@ namespace UnityEngine
             return c;
         }
 
-        public T GetComponent<T>() => components.Where(c => !c.destroyed).OfType<T>().FirstOrDefault();
+        internal T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
+
+        public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
 
         // Self and active children, depth first.
         public T[] GetComponentsInChildren<T>()
@@ -91,7 +93,7 @@ namespace UnityEngine
             List<T> found = new List<T>();
             if (activeInHierarchy)
             {
-                found.AddRange(components.Where(c => !c.destroyed).OfType<T>());
+                found.AddRange(GetComponents<T>());
                 foreach (Transform child in transform.children)
                     found.AddRange(child.gameObject.GetComponentsInChildren<T>());
             }
@@ -265,7 +267,7 @@ namespace UnityEngine
             {
                 if (go.destroyed || !go.activeInHierarchy || ((1 << go.layer) & layerMask) == 0)
                     continue;
-                foreach (BoxCollider box in go.components.OfType<BoxCollider>().Where(b => !b.destroyed))
+                foreach (BoxCollider box in go.GetComponents<BoxCollider>())
                 {
                     float t = Enter(ray, box);
                     if (t >= 0 && t <= best)
