@@ -34,11 +34,14 @@ public static class ScreenInfo
 			initialized = true;
 
 			// Width is the longer side and height the shorter side, whatever the orientation.
-			maxWidth = Mathf.Max(Camera.main.pixelWidth, Camera.main.pixelHeight);
-			maxHeight = Mathf.Min(Camera.main.pixelWidth, Camera.main.pixelHeight);
+			// At half resolution the full size is kept, so that SetMaximumResolution returns to it.
+			if (isMaximized)
+			{
+				maxWidth = Mathf.Max(Camera.main.pixelWidth, Camera.main.pixelHeight);
+				maxHeight = Mathf.Min(Camera.main.pixelWidth, Camera.main.pixelHeight);
+			}
 			minWidth = maxWidth/2;
 			minHeight = maxHeight/2;
-			isMaximized = true;
 			curDPI = Screen.dpi;
 
 			//dpi may be unavailable on some platforms

@@ -56,6 +56,8 @@ public class TreeView : MonoBehaviour
         float y = 0;
         renderNodes.Clear();
         rootItem.BuildTree(ref y);
+        // The row numbers change with a rebuild: the keys go on from the selected node's new row.
+        selectedId = renderNodes.IndexOf(selectedItem);
 
         // The content height is one row per visible node. The view is the camera rect minus one
         // ctlHeight at the top and bottom. For example, 768 tall with ctlHeight 32 gives y 32 and

@@ -80,7 +80,7 @@ public class XMLNodeList : ArrayList
         XMLNode item = null;
         // Throws when the list is empty.
         item = (XMLNode)this[this.Count - 1];
-        this.Remove(item);
+        this.RemoveAt(this.Count - 1);
         return item;
     }
 

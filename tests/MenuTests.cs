@@ -195,6 +195,8 @@ public class MenuTests : MenuTest
         Assert.Equal((2, GLB.BELVAVAN_RenderMode.PBR), (PlayerPrefs.GetInt("ShaderLevel"), GLB.renderMode));
         MenuScene.menu.dropDown.value = 1;
         Assert.Equal((1, GLB.BELVAVAN_RenderMode.Legacy), (PlayerPrefs.GetInt("ShaderLevel"), GLB.renderMode));
+        Click("OptionsOK");
+        Assert.Contains("showing: grid", Shown);
 
         GLB.renderMode = GLB.BELVAVAN_RenderMode.PBR;
         StartMenu();

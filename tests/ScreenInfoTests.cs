@@ -65,10 +65,17 @@ public class ScreenInfoTests : UnityTest
         SetScreen(1600, 2560, 200);
         Assert.Equal((false, 2560, 1600, true), (ScreenInfo.IsPhone(), ScreenInfo.GetMaxWidth(), ScreenInfo.GetMaxHeight(), ScreenInfo.ScreenChangeSupported()));
         Assert.Equal(200 / 25.4f * 8.5f, ScreenInfo.GetCtlHeight(), 3);
+        // The watcher recomputes the metrics after each switch; the full size is kept meanwhile.
+        new GameObject("Watcher").AddComponent<ScreenResoltionChanged>().receiver = new GameObject[0];
+        Host.Frame();
         ScreenInfo.SetHalfResolution();
+        Host.Frame();
         Assert.Equal((1280, 800, false, false), (Host.width, Host.height, Host.fullScreen, ScreenInfo.IsMaximized()));
+        Assert.Equal(Mathf.Sqrt(1280 * 1280 + 800 * 800) / 200, ScreenInfo.GetScreenSize(), 3);
         ScreenInfo.SetMaximumResolution();
+        Host.Frame();
         Assert.Equal((2560, 1600, true, true), (Host.width, Host.height, Host.fullScreen, ScreenInfo.IsMaximized()));
+        Assert.Equal(Mathf.Sqrt(2560 * 2560 + 1600 * 1600) / 200, ScreenInfo.GetScreenSize(), 3);
 
         Assert.Equal(new Rect(3, 6, 9, 12), ScreenInfo.Rect(new Rect(2, 4, 6, 8), 1.5f));
         Assert.Equal(new Rect(4, 8, 12, 16), ScreenInfo.Rect(new Rect(2, 4, 6, 8)));

@@ -26,8 +26,12 @@ public class SmallCallsTests : UnityTest
         Assert.Null(root.GetValue("missing>name"));
         Assert.Throws<FormatException>(() => root.GetValue("parts>name"));
 
+        XMLNode nut = new XMLNode();
+        parts.Push(nut);
+        parts.Push(part);
         Assert.Same(part, parts.Pop());
-        Assert.Empty(parts);
+        Assert.Equal(new object[] { part, nut }, parts.ToArray());
+        parts.Clear();
         Assert.Throws<ArgumentOutOfRangeException>(() => parts.Pop());
     }
 

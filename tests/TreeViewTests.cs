@@ -50,6 +50,17 @@ public class TreeViewTests : UnityTest
         Host.PressKeys(KeyCode.UpArrow);
         Assert.Same(beta, tree.selectedItem);
 
+        // Closing and opening Alpha above the selection renumbers the rows; the keys follow.
+        Click(48, 32 + 32 + 16);
+        Host.PressKeys(KeyCode.UpArrow);
+        Assert.Same(alpha, tree.selectedItem);
+        Click(70, 32 + 2 * 32 + 16);
+        Click(48, 32 + 32 + 16);
+        Host.PressKeys(KeyCode.UpArrow);
+        Assert.Same(two, tree.selectedItem);
+        Click(48, 32 + 32 + 16);
+        Assert.Equal(-1, tree.selectedId);
+
         Assert.Same(hidden, tree.FindItem("/b/h"));
         Assert.Null(tree.FindItem("/c"));
     }
@@ -65,6 +76,9 @@ public class TreeViewTests : UnityTest
         Host.PressKeys(KeyCode.DownArrow);
         Assert.Null(tree.selectedItem);
 
+        // Update sees a click before OnGUI selects the row, so the row is the last node only after
+        // a second click; a quick third one is the double click.
+        Click(70, 32 + 4 * 32 + 16);
         Click(70, 32 + 4 * 32 + 16);
         Assert.False(tree.dblClick);
         Click(70, 32 + 4 * 32 + 16);

@@ -101,6 +101,7 @@ namespace Examples
             menu.dropDown.value = 2;
             menu.dropDown.onValueChanged.AddListener(_ => menu.ShaderChanged(menu.dropDown));
             layout.rtDropdown = Rect(menu.dropDown.gameObject);
+            Buttons(layout, localize, ("OptionsOK", "MNU_OK", menu.CloseMessage));
 
             menu.canvasGroups = new[] { grid, selected, login, confirm, message, options }.Select(g => g.GetComponent<CanvasGroup>()).ToArray();
             foreach (CanvasGroup group in menu.canvasGroups.Skip(1))

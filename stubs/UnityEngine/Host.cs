@@ -101,15 +101,12 @@ namespace UnityEngine
 
         internal static void RequestScene(int index) => nextScene = index;
 
-        // Awake and OnEnable of new scripts, Start, the input events to OnGUI, Update, coroutines
-        // and Invoke timers, OnGUI for the repaint, OnPreRender and OnPostRender on cameras, then
-        // pending Destroy and scene loads.
+        // Awake and OnEnable of new scripts, Start, Update, coroutines and Invoke timers,
+        // OnPreRender and OnPostRender on cameras, OnGUI for the frame's input events and then the
+        // repaint, then pending Destroy and scene loads.
         public static void Frame()
         {
             StartNew();
-            for (int b = 0; b < 3; b++)
-                if (mouseButtons[b] != lastMouseButtons[b])
-                    Gui(mouseButtons[b] ? EventType.MouseDown : EventType.MouseUp, b);
             CallAll("Update");
             foreach (Routine r in routines.ToArray())
             {
@@ -123,7 +120,6 @@ namespace UnityEngine
                 if (Alive(t.owner))
                     Call(t.owner, t.method);
             }
-            Gui(EventType.Repaint, 0);
             foreach (Camera cam in Scripts().OfType<Camera>().Where(c => c.enabled).ToArray())
             {
                 foreach (Component c in cam.gameObject.components.ToArray())
@@ -131,6 +127,10 @@ namespace UnityEngine
                 foreach (Component c in cam.gameObject.components.ToArray())
                     Call(c, "OnPostRender");
             }
+            for (int b = 0; b < 3; b++)
+                if (mouseButtons[b] != lastMouseButtons[b])
+                    Gui(mouseButtons[b] ? EventType.MouseDown : EventType.MouseUp, b);
+            Gui(EventType.Repaint, 0);
             EndFrame();
         }
 
