@@ -204,8 +204,8 @@ namespace Examples
         private static void Buttons(DlgLayoutHelper layout, LocalizeUI localize, params (string name, string key, UnityAction onClick)[] buttons)
         {
             layout.rtButtons = buttons.Select(b => Rect(MakeButton(b.name, layout.rtWindow, b.key, b.onClick).gameObject)).ToArray();
-            foreach (RectTransform button in layout.rtButtons)
-                Localize(localize, button.GetComponentsInChildren<Text>()[0], buttons.First(b => b.name == button.name).key);
+            for (int i = 0; i < buttons.Length; i++)
+                Localize(localize, layout.rtButtons[i].GetComponentsInChildren<Text>()[0], buttons[i].key);
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UI system, uGUI and its event system (Unity is not rebuilt; nothing is
 // drawn): the components keep what the scripts set, buttons and dropdowns call their listeners.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -9,48 +10,38 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    // The listeners of both event kinds; a copy gets a list of its own.
     public abstract class UnityEventBase
     {
-        internal abstract UnityEventBase Copy();
+        internal List<Delegate> calls = new List<Delegate>();
+
+        public void RemoveAllListeners() => calls.Clear();
+
+        internal UnityEventBase Copy()
+        {
+            UnityEventBase copy = (UnityEventBase)MemberwiseClone();
+            copy.calls = new List<Delegate>(calls);
+            return copy;
+        }
     }
 
     public class UnityEvent : UnityEventBase
     {
-        private List<UnityAction> calls = new List<UnityAction>();
-
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             foreach (UnityAction call in calls.ToArray())
                 call();
         }
-
-        internal override UnityEventBase Copy()
-        {
-            UnityEvent copy = (UnityEvent)MemberwiseClone();
-            copy.calls = new List<UnityAction>(calls);
-            return copy;
-        }
     }
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        private List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
-
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in calls.ToArray())
                 call(arg0);
-        }
-
-        internal override UnityEventBase Copy()
-        {
-            UnityEvent<T0> copy = (UnityEvent<T0>)MemberwiseClone();
-            copy.calls = new List<UnityAction<T0>>(calls);
-            return copy;
         }
     }
 }
