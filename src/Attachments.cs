@@ -244,8 +244,9 @@ public class Attachments : MonoBehaviour {
     posY -= Metrics.ctlHeight;
     
     int rowIndex = (int)(posY/Metrics.ctlHeight);
-    // Positions below the last row are clamped to the last item, but a negative position is not
-    // clamped.
+    // Positions above the first row are clamped to the first item, and positions below the last
+    // row to the last item.
+    rowIndex = Mathf.Max(rowIndex, 0);
     rowIndex = Mathf.Min(rowIndex, items.Count-1);
     return rowIndex;
   }

@@ -186,10 +186,6 @@ public class DownloadManagerEx : MonoBehaviour
         string fn = CombinePath(cacheFolder, GetFileName(filesToDownload[0].fileName));
         if (File.Exists(fn) && filesToDownload[0].useCache)
         {
-            if (Application.platform == RuntimePlatform.IPhonePlayer)
-            {
-                fn = fn.Replace(" ", "%20");
-            }
             if (directFile)
             {
                 byte[] data = File.ReadAllBytes(fn);
@@ -201,6 +197,10 @@ public class DownloadManagerEx : MonoBehaviour
                     Invoke("HideSpinner", spinnerDelay);
                 }
                 stopped = true;
+            }
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                fn = fn.Replace(" ", "%20");
             }
             fn = "file:///" + fn;
         }
@@ -289,6 +289,7 @@ public class DownloadManagerEx : MonoBehaviour
                 {
                     filesToDownload[0].callbackGameObject.SendMessage(filesToDownload[0].method, new WebData(web));
                 }
+                web.Dispose();
                 isDownloading = false;
                 try
                 {
@@ -323,6 +324,7 @@ public class DownloadManagerEx : MonoBehaviour
                 {
                     filesToUpload[0].callbackGameObject.SendMessage(filesToUpload[0].method, new WebData(web));
                 }
+                web.Dispose();
                 isUploading = false;
                 try
                 {

@@ -139,7 +139,7 @@ public static class GLB
     public static bool WriteAllBytes(string fileName, byte[] data)
     {
         string path = Path.GetDirectoryName(fileName);
-        Directory.CreateDirectory(path);
+        if (!string.IsNullOrEmpty(path)) Directory.CreateDirectory(path);
         File.WriteAllBytes(fileName,data);
         return true;
     }

@@ -80,6 +80,7 @@ public class MenuUI : MonoBehaviour
 
     int length;
     int filesToUpload;
+    string uploadError;
     string uploadModelFolder;
     string uploadImageName;
     string uploadModelName;
@@ -410,6 +411,7 @@ public class MenuUI : MonoBehaviour
         // start the upload
 
         AllowInput(false);
+        uploadError = null;
         filesToUpload = srcFiles.Count;
         for (int i = 0; i < srcFiles.Count; i++)
         {
@@ -425,12 +427,22 @@ public class MenuUI : MonoBehaviour
         } else
         {
             Debug.Log(wd.error);
+            uploadError = wd.error;
         }
 
         filesToUpload--;
 
         if(filesToUpload == 0)
         {
+            // a model with a file that failed to upload is not published
+            if (uploadError != null)
+            {
+                okAction = 0;
+                ShowMessage(uploadError);
+                AllowInput(true);
+                return;
+            }
+
             string url = GLB.loginData.server + "/Unity/publish_model.php";
             url = url + "?CompanyName=" + GLB.EscapeURL(GLB.loginData.company.ToLower());
             url = url + "&ModelFolder=" + GLB.EscapeURL(uploadModelFolder);
@@ -584,6 +596,12 @@ public class MenuUI : MonoBehaviour
 
             byte[] bytes = curModelEntry.tex.EncodeToPNG();
 
+            if (!IsInsideFolder(DataModule.offlinePath, curFile))
+            {
+                Debug.LogWarning(curFile + " is outside of the offline folder");
+                return ret;
+            }
+
             File.WriteAllBytes(curFile, bytes);
 
             AddLocal(FileFromURL(curModelEntry.path));
@@ -732,7 +750,7 @@ public class MenuUI : MonoBehaviour
             s = string.Empty;
         }
 
-        return "\"" + s.Trim() + "\"";
+        return "\"" + System.Security.SecurityElement.Escape(s.Trim()) + "\"";
     }
 
 
@@ -765,14 +783,17 @@ public class MenuUI : MonoBehaviour
         string url = GLB.loginData.server + "/Unity/check_credentials.php";
         url = url + "?company=" + GLB.EscapeURL(GLB.loginData.company);
         url = url + "&user=" + GLB.EscapeURL(GLB.loginData.user);
-        url = url + "&password=" + GLB.EscapeURL(GLB.loginData.password);
+        // The password is sent in the request body, not in the address.
+        WWWForm form = new WWWForm();
+        form.AddField("password", GLB.loginData.password);
 
-        downloadManager.DownloadFile(this.gameObject, "GetCredentials", url);
+        downloadManager.DownloadFile(this.gameObject, "GetCredentials", url, form);
 
     }
 
     public void GetCredentials(WebData wd)
     {
+        okAction = 0;
         if (string.IsNullOrEmpty(wd.error))
         {
             try
@@ -830,9 +851,10 @@ public class MenuUI : MonoBehaviour
         string url = GLB.loginData.server + "/Unity/sppme.php";
         url = url + "?company=" + GLB.EscapeURL(GLB.loginData.company);
         url = url + "&user=" + GLB.EscapeURL(GLB.loginData.user);
-        url = url + "&password=" + GLB.EscapeURL(GLB.loginData.password);
+        WWWForm form = new WWWForm();
+        form.AddField("password", GLB.loginData.password);
 
-        downloadManager.DownloadFile(this.gameObject, "GetOnlineData", url);
+        downloadManager.DownloadFile(this.gameObject, "GetOnlineData", url, form);
 
     }
 

@@ -22,8 +22,8 @@ public class MultiTouchCameraEx : MonoBehaviour
 	public GameObject		modelManager;
 
     // private variable declaration
-    private float 			initialDistance;            //distance between two fingers at the start of pinch
-	private float 			initialDiff;
+    private float 			initialDistance;            //camera distance at the start of pinch
+	private float 			initialDiff;                //distance between two fingers at the start of pinch
     private float			curDistance;            //user pinched distance
     private float 			curRotX;
     private float 			curRotY;
@@ -104,9 +104,11 @@ public class MultiTouchCameraEx : MonoBehaviour
 				//visual check - don't do it exactly but is same check used by system
 				if (Mathf.Abs(touch0.position.x - touch1.position.x) > Mathf.Abs(touch0.position.y - touch1.position.y))
 				{
+					// A pinch may turn between exploding and zooming, so its start is kept for both.
 					if (touch0.phase == TouchPhase.Began || touch1.phase == TouchPhase.Began)
 					{
-						initialDistance = distance;
+						initialDistance = curDistance;
+						initialDiff = distance;
 						initialExplosion = explosionValue;
 					}
 
@@ -114,7 +116,7 @@ public class MultiTouchCameraEx : MonoBehaviour
 					// pinch began. For example, fingers going from 200 to 400 px give 1 - 0.5 =
 					// 0.5 on top of the old value. Fingers going from 200 to 100 px give -1, which
 					// the clamps below turn into 0.
-					explosionValue = 1 - (initialDistance / distance);
+					explosionValue = 1 - (initialDiff / distance);
 					explosionValue += initialExplosion;
 
 					if (explosionValue < 0)
@@ -138,6 +140,7 @@ public class MultiTouchCameraEx : MonoBehaviour
 					{
 						initialDistance = curDistance;
 						initialDiff = distance;
+						initialExplosion = explosionValue;
 					}
 
 					// Distance is inversely proportional to the finger spread. With a start
@@ -165,7 +168,7 @@ public class MultiTouchCameraEx : MonoBehaviour
 						t = t.parent;
                     }
 
-                    if (t.parent.tag == "root")
+                    if (t.parent && t.parent.tag == "root")
 					{
 						if (sceneHandler)
 						{
@@ -296,7 +299,7 @@ public class MultiTouchCameraEx : MonoBehaviour
 
 					try
 					{
-	                    if (t.parent.tag == "root")
+	                    if (t.parent && t.parent.tag == "root")
 						{
 							if (sceneHandler)
 							{
@@ -373,7 +376,8 @@ public class MultiTouchCameraEx : MonoBehaviour
 			//clear state
 			lastDistance = curDistance;
 
-			if (hitAvail)
+			// A click without a box (zero width and height) does not zoom.
+			if (hitAvail && (zoomWidth > 0 || zoomHeight > 0))
 			{
 				//Correct for ratios
 				cameraTarget.position = lastHit.point;

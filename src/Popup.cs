@@ -69,6 +69,7 @@ public class Popup
             if (showList)
             {
                 // Any mouse-up while the list is open ends it, whether or not the entry changed.
+                GUIUtility.hotControl = 0;
                 done = true;
             }
             break;

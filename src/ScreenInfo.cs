@@ -297,7 +297,7 @@ public static class ScreenInfo
 
 			if (font.GetCharacterInfo(c, out ch))
 			{
-				charWidth += ch.maxX;
+				charWidth += ch.advance;
 			}
 		}
 

@@ -42,7 +42,7 @@ public class TimedMessage : MonoBehaviour
 		if (isActive)
 		{
 			// Pressing keys or clicking dismisses the message early.
-			if (Input.anyKey || Input.GetMouseButtonDown(0))
+			if (Input.anyKeyDown || Input.GetMouseButtonDown(0))
 			{
 				Close();
 			}

@@ -167,6 +167,10 @@ public class TreeView : MonoBehaviour
                     dblClick = false;
                 }
             }
+            else
+            {
+                dblClick = false;
+            }
             lastNode = selectedItem;
             lastClick = Environment.TickCount;
         }

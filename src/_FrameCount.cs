@@ -32,7 +32,7 @@ public class _FrameCount : MonoBehaviour {
 				    // check if its time to update the texts
 					    if(elapsedTime >= updateFrequency) {
 					      // calculate your metrics
-					      frameRate = (frames/updateFrequency);
+					      frameRate = (frames/elapsedTime);
 					      elapsedTime = 0;
 					      frames = 0;
 					    }

@@ -70,5 +70,22 @@ public class AttachmentsTests : UnityTest
         Host.touches = new Touch[0];
         Click(50, 20);
         Assert.Equal(new[] { "file:///docs/a.pdf" }, Host.openedUrls);
+
+        // Pulled 200 px down past the top and let go, then held again at once: the top row.
+        Touch(660, TouchPhase.Began);
+        Touch(460, TouchPhase.Moved);
+        Touch(460, TouchPhase.Ended);
+        Touch(660, TouchPhase.Began);
+        for (int i = 0; i < 20; i++)
+            Touch(660, TouchPhase.Stationary);
+        Host.touches = new Touch[0];
+        Click(50, 20);
+        Assert.Equal(new[] { "file:///docs/a.pdf", "file:///docs/a.pdf" }, Host.openedUrls);
+    }
+
+    private static void Touch(float y, TouchPhase phase)
+    {
+        Host.touches = new[] { new Touch { position = new Vector2(100, y), phase = phase } };
+        Host.Frame();
     }
 }

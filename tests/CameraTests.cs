@@ -132,6 +132,13 @@ public class CameraTests : UnityTest
         Host.keys.Clear();
         Wheel(1, 1);
         Assert.Equal(10 / (1280 / 40f) * 0.9f, Vector3.Distance(cam.transform.position, target.position), 4);
+
+        // A Shift-click without a box leaves the view where it is.
+        Vector3 before = cam.transform.position;
+        Host.keys.Add(KeyCode.LeftShift);
+        Mouse(640, 360, true);
+        Mouse(640, 360, false);
+        Assert.Equal((before, new Vector3(0.3f, 0, -0.5f).ToString()), (cam.transform.position, target.position.ToString()));
     }
 
     [Fact]
@@ -183,6 +190,11 @@ public class CameraTests : UnityTest
         Frame(T(300, 360, TouchPhase.Moved), T(900, 360, TouchPhase.Moved));
         Assert.Equal(new[] { 0, 0.5f, 0.5f, 1 }, Explode());
         Assert.Equal(5, cam.transform.position.magnitude, 3);
+
+        // A pinch that begins sideways and turns upright zooms from where it began.
+        Frame(T(540, 360, TouchPhase.Began), T(740, 360, TouchPhase.Began));
+        Frame(T(640, 210, TouchPhase.Moved), T(640, 510, TouchPhase.Moved));
+        Assert.Equal(5 * 200 / 300f, cam.transform.position.magnitude, 3);
 
         Frame(T(640, 360, TouchPhase.Began, 2));
         Frame(T(640, 360, TouchPhase.Stationary, 2));

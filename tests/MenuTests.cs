@@ -2,6 +2,13 @@ using Examples;
 using UnityEngine;
 using UnityEngine.UI;
 
+public class Receiver : MonoBehaviour
+{
+    public WebData got;
+
+    void Got(WebData wd) => got = wd;
+}
+
 public class MenuTests : MenuTest
 {
     [Fact]
@@ -95,15 +102,42 @@ public class MenuTests : MenuTest
     [Fact]
     public void DownloadStoresTheModelInTheOfflineFolder()
     {
+        AddLocalModel("Crane", "order_mail=\"a&amp;b@example.com\"");
         StartMenu();
         Click("Button000", "Button001", "download5");
         foreach (string file in new[] { "info.xml", "000.gz", "sub/info.xml", "sub/000.gz" })
             Assert.Equal(File.ReadAllBytes(Path.Combine(data, "company/demo/Valve/data", file)), File.ReadAllBytes(Path.Combine(Offline, "Valve/data", file)));
         Assert.True(new Texture2D(1, 1).LoadImage(File.ReadAllBytes(Path.Combine(Offline, "Valve.png"))));
         Assert.Contains("Name=\"Valve\" Image=\"Valve.png\" URL=\"Valve\"", File.ReadAllText(Path.Combine(Offline, "menu.xml")));
-        Assert.Contains("grid of Local: Button000 \"Valve\"", Shown);
+        Assert.Contains("grid of Local: Button000 \"Crane\"  Button001 \"Valve\"", Shown);
         Click("home0", "Button000", "Button001");
         Assert.False(IsOn("download5"));
+
+        // The rewritten menu.xml reads back, a value with an ampersand included.
+        StartMenu();
+        Assert.Equal(new[] { "Crane", "Valve" }, DataModule.menuTree.local.items.Select(n => n.caption));
+        Assert.Equal("a&b@example.com", DataModule.offlineItems[0].order_mail);
+
+        // An image name that leaves the offline folder is not written, and the model is not listed.
+        File.WriteAllText(Path.Combine(data, "catalog.json"), Catalog.Replace("\"Bracket.png\"", "\"../Bracket.png\""));
+        StartMenu();
+        Click("Button000", "Button002", "download5");
+        Assert.False(File.Exists(Path.Combine(Offline, "..", "Bracket.png")));
+        Assert.DoesNotContain("Bracket", File.ReadAllText(Path.Combine(Offline, "menu.xml")));
+    }
+
+    [Fact]
+    public void OnAnIPhoneACachedFileWithASpaceIsHandedOnDirectly()
+    {
+        Host.platform = RuntimePlatform.IPhonePlayer;
+        DownloadManagerEx manager = new GameObject("DownloadManager").AddComponent<DownloadManagerEx>();
+        manager.directFile = true;
+        Host.Frame();
+        File.WriteAllBytes(Path.Combine(home, "Documents", "cache", "Big Pump.png"), new byte[] { 1, 2 });
+        Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
+        manager.DownloadFile(receiver.gameObject, "Got", Server + "/company/demo/Big%20Pump.png");
+        Host.RunUntilIdle();
+        Assert.Equal(new byte[] { 1, 2 }, receiver.got.bytes);
     }
 
     [Fact]
@@ -143,7 +177,15 @@ public class MenuTests : MenuTest
         File.WriteAllText(Path.Combine(Offline, "Crane/data/sub/info.xml"), "<Sub/>");
         GLB.calledFromToolkit = true;
         StartMenu();
+
+        // A file the server can't store: the model is not published.
+        string blocked = Path.Combine(data, "company/demo/Crane/data/sub/info.xml");
+        Directory.CreateDirectory(blocked);
         Click("Button001", "Button000", "upload7");
+        Assert.DoesNotContain("Crane", Catalog);
+        Assert.Contains("message: 500 Internal Server Error", Shown);
+        Directory.Delete(blocked);
+        Click("MessageOK", "upload7");
 
         string model = Path.Combine(data, "company/demo/Crane");
         Assert.Equal(("<Info/>", "<Sub/>"), (File.ReadAllText(model + "/data/info.xml"), File.ReadAllText(model + "/data/sub/info.xml")));
@@ -221,6 +263,14 @@ public class MenuTests : MenuTest
         Assert.Contains("timed message: Saved", Shown);
         Host.PressKeys(KeyCode.Space);
         Assert.Equal(0, timed.cg.alpha);
+
+        // A key still held from before the message does not close it.
+        Host.keys.Add(KeyCode.Space);
+        Host.Frame();
+        timed.Show("Saved", 2);
+        Host.Frame();
+        Assert.Equal(1, timed.cg.alpha);
+        Host.keys.Clear();
 
         timed.Show("Saved", 2);
         Host.mouseButtons[0] = true;

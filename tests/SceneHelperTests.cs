@@ -38,7 +38,7 @@ public class SceneHelperTests : UnityTest
         Mouse(1, true, 15);
         Assert.True(popup.show);
         Mouse(1, false, 40);
-        Assert.Equal((false, 1, true), (popup.show, popup.entry, popup.done));
+        Assert.Equal((false, 1, true, 0), (popup.show, popup.entry, popup.done, GUIUtility.hotControl));
         Mouse(0, true, 15);
         Assert.Equal((false, -1), (popup.show, popup.entry));
     }

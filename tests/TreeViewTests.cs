@@ -83,6 +83,10 @@ public class TreeViewTests : UnityTest
         Assert.False(tree.dblClick);
         Click(70, 32 + 4 * 32 + 16);
         Assert.True(tree.dblClick);
+        // A click on another row after the double click is not one.
+        Host.PressKeys(KeyCode.UpArrow);
+        Click(70, 32 + 3 * 32 + 16);
+        Assert.False(tree.dblClick);
         Thread.Sleep(tree.dblClickMS + 300);
         Click(70, 32 + 4 * 32 + 16);
         Assert.False(tree.dblClick);

@@ -19,9 +19,9 @@ var store = new Store(dataArg);
 var contentTypes = new FileExtensionContentTypeProvider();
 var app = builder.Build();
 
-app.MapGet("/Unity/sppme.php", (string? company, string? user, string? password) =>
+app.MapPost("/Unity/sppme.php", async (HttpRequest request, string? company, string? user) =>
 {
-    var (c, u) = store.Login(company, user, password);
+    var (c, u) = store.Login(company, user, (await request.ReadFormAsync())["password"]);
     if (c == null || u == null)
     {
         return Store.Json(Array.Empty<object>());
@@ -30,9 +30,9 @@ app.MapGet("/Unity/sppme.php", (string? company, string? user, string? password)
     return Store.Json(c.Entries.Select(e => new Dictionary<string, string>(e) { ["admin"] = admin }));
 });
 
-app.MapGet("/Unity/check_credentials.php", (string? company, string? user, string? password) =>
+app.MapPost("/Unity/check_credentials.php", async (HttpRequest request, string? company, string? user) =>
 {
-    var (c, u) = store.Login(company, user, password);
+    var (c, u) = store.Login(company, user, (await request.ReadFormAsync())["password"]);
     if (c == null || u == null)
     {
         return Store.Json(Array.Empty<object>());

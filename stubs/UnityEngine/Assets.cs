@@ -88,7 +88,7 @@ namespace UnityEngine
 
     public struct CharacterInfo
     {
-        public int maxX;
+        public int advance;
     }
 
     // Every character asked for, but control characters, is half the font size wide.
@@ -107,7 +107,7 @@ namespace UnityEngine
 
         public bool GetCharacterInfo(char ch, out CharacterInfo info)
         {
-            info = new CharacterInfo { maxX = inTexture.Contains(ch) ? fontSize / 2 : 0 };
+            info = new CharacterInfo { advance = inTexture.Contains(ch) ? fontSize / 2 : 0 };
             return inTexture.Contains(ch);
         }
     }

@@ -34,6 +34,7 @@ namespace UnityEngine
         public static bool GetKeyUp(string name) => GetKeyUp(Host.Key(name));
 
         public static bool anyKey => !Host.inputReset && (Host.keys.Count > 0 || Host.mouseButtons.Any(b => b));
+        public static bool anyKeyDown => Host.keys.Any(GetKeyDown) || Enumerable.Range(0, Host.mouseButtons.Length).Any(GetMouseButtonDown);
 
         public static bool GetMouseButton(int button) => !Host.inputReset && Host.mouseButtons[button];
         public static bool GetMouseButtonDown(int button) => GetMouseButton(button) && !Host.lastMouseButtons[button];
