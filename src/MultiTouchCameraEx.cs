@@ -101,17 +101,17 @@ public class MultiTouchCameraEx : MonoBehaviour
 				Touch touch1 = Input.GetTouch(1);
 				float distance = Vector2.Distance(touch0.position, touch1.position);
 
+				// A pinch may turn between exploding and zooming, so its start is kept for both.
+				if (touch0.phase == TouchPhase.Began || touch1.phase == TouchPhase.Began)
+				{
+					initialDistance = curDistance;
+					initialDiff = distance;
+					initialExplosion = explosionValue;
+				}
+
 				//visual check - don't do it exactly but is same check used by system
 				if (Mathf.Abs(touch0.position.x - touch1.position.x) > Mathf.Abs(touch0.position.y - touch1.position.y))
 				{
-					// A pinch may turn between exploding and zooming, so its start is kept for both.
-					if (touch0.phase == TouchPhase.Began || touch1.phase == TouchPhase.Began)
-					{
-						initialDistance = curDistance;
-						initialDiff = distance;
-						initialExplosion = explosionValue;
-					}
-
 					// Explosion grows with the finger spread and adds to the value from when the
 					// pinch began. For example, fingers going from 200 to 400 px give 1 - 0.5 =
 					// 0.5 on top of the old value. Fingers going from 200 to 100 px give -1, which
@@ -135,13 +135,6 @@ public class MultiTouchCameraEx : MonoBehaviour
 				{
 					// The previous distance is saved first so that CollisionReset can restore it.
 					lastDistance = curDistance;
-
-					if (touch0.phase == TouchPhase.Began || touch1.phase == TouchPhase.Began)
-					{
-						initialDistance = curDistance;
-						initialDiff = distance;
-						initialExplosion = explosionValue;
-					}
 
 					// Distance is inversely proportional to the finger spread. With a start
 					// distance of 10 and a spread going from 200 to 400 px, curDistance becomes 5.

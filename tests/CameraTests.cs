@@ -13,6 +13,7 @@ public class SceneProbe : MonoBehaviour
     void ChangeSelectionExternal(Transform part) => got.Add(part);
     void ToggleAll() => got.Add("ToggleAll");
     void OnPreRender() => got.Add(GL.wireframe);
+    void GetOnlineImages(WebData wd) => got.Add(wd);
 }
 
 /// <summary>

@@ -2,13 +2,6 @@ using Examples;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class Receiver : MonoBehaviour
-{
-    public WebData got;
-
-    void Got(WebData wd) => got = wd;
-}
-
 public class MenuTests : MenuTest
 {
     [Fact]
@@ -134,10 +127,10 @@ public class MenuTests : MenuTest
         manager.directFile = true;
         Host.Frame();
         File.WriteAllBytes(Path.Combine(home, "Documents", "cache", "Big Pump.png"), new byte[] { 1, 2 });
-        Receiver receiver = new GameObject("Receiver").AddComponent<Receiver>();
-        manager.DownloadFile(receiver.gameObject, "Got", Server + "/company/demo/Big%20Pump.png");
+        SceneProbe receiver = new GameObject("Receiver").AddComponent<SceneProbe>();
+        manager.DownloadFile(receiver.gameObject, "GetOnlineImages", Server + "/company/demo/Big%20Pump.png");
         Host.RunUntilIdle();
-        Assert.Equal(new byte[] { 1, 2 }, receiver.got.bytes);
+        Assert.Equal(new byte[] { 1, 2 }, ((WebData)receiver.got.Single()).bytes);
     }
 
     [Fact]
