@@ -5,7 +5,7 @@ using System.Text;
 
 public class LoginData
 {
-    public string server = "http://www.solmevia.com";
+    public string server = GLB.BASE_SERVER;
     public string company = "BRIREREL";
     public string user = "admin";
     public string password = "YOUR_PASSWORD";
@@ -16,7 +16,7 @@ public class LoginData
 
 public class ModelData
 {
-    public string server = "http://www.solmevia.com";
+    public string server = GLB.BASE_SERVER;
 
     public string company = "Demo";
     public string user = "Demo";

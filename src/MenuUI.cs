@@ -1607,7 +1607,7 @@ public class MenuUI : MonoBehaviour
 
     public void UseDemoLogin()
     {
-        GLB.SaveLoginData("Demo", "Demo", "Demo", "http://www.solmevia.com");
+        GLB.SaveLoginData("Demo", "Demo", "Demo", GLB.BASE_SERVER);
         SceneManager.LoadScene(0);
     }
 
