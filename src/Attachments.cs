@@ -135,17 +135,17 @@ public class Attachments : MonoBehaviour {
 		
 		if (recalcLayout) {
 
-			scrollRange.width = (float)(float)Camera.main.pixelWidth;		
+			scrollRange.width = Camera.main.pixelWidth;		
 			// The scroll content is one row per item, and never shorter than the visible area so
 			// that a short list still scrolls.
-			scrollRange.height = (float)(items.Count * Metrics.ctlHeight);
+			scrollRange.height = items.Count * Metrics.ctlHeight;
 			if (scrollRange.height < scrollScreen.height) {
 				scrollRange.height = scrollScreen.height;
 			}
 
 			recalcLayout = false;
 		}
-    GUI.Label(new Rect(0,0,(float)Camera.main.pixelWidth,Metrics.ctlHeight),LNG.Get("GUI_ATTACHMENT","Available documents"),captionStyle);
+    GUI.Label(new Rect(0,0,Camera.main.pixelWidth,Metrics.ctlHeight),LNG.Get("GUI_ATTACHMENT","Available documents"),captionStyle);
 		GUI.DrawTexture (scrollScreen, evenBg);
 		GUI.DrawTexture (btnBar, captionBg);
 

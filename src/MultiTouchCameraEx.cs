@@ -185,7 +185,7 @@ public class MultiTouchCameraEx : MonoBehaviour
 				lastRotX = curRotX;
 				lastRotY = curRotY;
 
-				Vector2 delta = ((Vector2)touch0.position - touchDownPos);
+				Vector2 delta = touch0.position - touchDownPos;
 				// pixelWidth is an int, so the divisor is truncated. On a 1920 px view it is 5,
 				// and a 100 px drag turns 20 degrees.
 				curRotY += delta.x / (Camera.main.pixelWidth / 360);
