@@ -198,11 +198,11 @@ public class DataModule {
 
 
   static public void AddLocalEntry(ModelEntry entry) {
-    MenuNode m = new MenuNode (menuTree.local, entry.description, MenuNodeType.data, -1, entry.tex, "<offline>", entry, false);
+    new MenuNode (menuTree.local, entry.description, MenuNodeType.data, -1, entry.tex, "<offline>", entry, false);
   }
 
   static public void AddCloudEntry(ModelEntry entry) {
     // The cloud entry requires a loaded texture, because tex.name is used as its label.
-    MenuNode m = new MenuNode (menuTree.cloud, entry.description, MenuNodeType.data, -1, entry.tex, entry.tex.name, entry, true);
+    new MenuNode (menuTree.cloud, entry.description, MenuNodeType.data, -1, entry.tex, entry.tex.name, entry, true);
   }
 }

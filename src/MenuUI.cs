@@ -1282,7 +1282,7 @@ public class MenuUI : MonoBehaviour
         {
             for (int i = 0; i < DataModule.offlineItems.Count; i++)
             {
-                MenuNode node = new MenuNode(DataModule.menuTree.local, DataModule.offlineItems[i].description, MenuNodeType.data, -1, DataModule.offlineItems[i].tex, "<offline>", DataModule.offlineItems[i], false);
+                new MenuNode(DataModule.menuTree.local, DataModule.offlineItems[i].description, MenuNodeType.data, -1, DataModule.offlineItems[i].tex, "<offline>", DataModule.offlineItems[i], false);
             }
         }
 
@@ -1318,7 +1318,7 @@ public class MenuUI : MonoBehaviour
                     // add non root nodes to tree
 
                     MenuNode parentNode = DataModule.menuTree.NodeById(DataModule.menuTree.cloud, parent_id);
-                    MenuNode newNode = new MenuNode(parentNode, DataModule.onlineItems[i].description, nodeType, node_id, tex, DataModule.onlineItems[i].image, DataModule.onlineItems[i], true);
+                    new MenuNode(parentNode, DataModule.onlineItems[i].description, nodeType, node_id, tex, DataModule.onlineItems[i].image, DataModule.onlineItems[i], true);
 
                 }
             }
@@ -1341,7 +1341,7 @@ public class MenuUI : MonoBehaviour
                         if ((node_id == 0) && (parent_id == 0))
                         {
                             MenuNode globalNode = DataModule.menuTree.cloud;
-                            MenuNode newNode = new MenuNode(globalNode, DataModule.onlineItems[i].description, MenuNodeType.data, root_id, tex, DataModule.onlineItems[i].image, DataModule.onlineItems[i], true);
+                            new MenuNode(globalNode, DataModule.onlineItems[i].description, MenuNodeType.data, root_id, tex, DataModule.onlineItems[i].image, DataModule.onlineItems[i], true);
 
                         }
                     }
@@ -1359,7 +1359,7 @@ public class MenuUI : MonoBehaviour
                         continue;
                     {
                         MenuNode globalNode = DataModule.menuTree.cloud;
-                        MenuNode newNode = new MenuNode(globalNode, DataModule.onlineItems[i].description, MenuNodeType.data, -1, DataModule.onlineItems[i].tex, DataModule.onlineItems[i].image, DataModule.onlineItems[i], true);
+                        new MenuNode(globalNode, DataModule.onlineItems[i].description, MenuNodeType.data, -1, DataModule.onlineItems[i].tex, DataModule.onlineItems[i].image, DataModule.onlineItems[i], true);
 
                     }
                 }
