@@ -594,13 +594,13 @@ public class MenuUI : MonoBehaviour
         {
             string curFile = GLB.CombinePath(DataModule.offlinePath, curModelEntry.image);
 
-            byte[] bytes = curModelEntry.tex.EncodeToPNG();
-
             if (!IsInsideFolder(DataModule.offlinePath, curFile))
             {
                 Debug.LogWarning(curFile + " is outside of the offline folder");
                 return ret;
             }
+
+            byte[] bytes = curModelEntry.tex.EncodeToPNG();
 
             File.WriteAllBytes(curFile, bytes);
 
